@@ -21,42 +21,26 @@ namespace Net.Sellato.LMA
 
         public void Fit()
         {
-            int m = Parameters.Length;
             double lambda = 0.001;
             Chi2 = CalculateChi2(Parameters);
+            var (alpha, beta) = CalculateAlphaAndBeta();
             for (int iteration = 0; iteration < 100; iteration++)
             {
-                var alpha = Matrix<double>.Build.Dense(m, m);
-                var beta = Vector<double>.Build.Dense(m);
-                var partials = new double[m];
-                for (int i = 0; i < dataPoints[0].Length; i++)
+                var damped = alpha.Clone();
+                for (int k = 0; k < damped.RowCount; k++)
                 {
-                    double x = dataPoints[0][i];
-                    double residual = dataPoints[1][i] - function.GetY(x, Parameters);
-                    for (int k = 0; k < m; k++)
-                    {
-                        partials[k] = function.GetPartialDerivative(x, Parameters, k);
-                        beta[k] += residual * partials[k];
-                        for (int l = 0; l <= k; l++)
-                        {
-                            alpha[k, l] += partials[k] * partials[l];
-                            alpha[l, k] = alpha[k, l];
-                        }
-                    }
-                }
-                for (int k = 0; k < m; k++)
-                {
-                    alpha[k, k] *= 1 + lambda;
+                    damped[k, k] *= 1 + lambda;
                 }
 
-                double[] incremented = (Vector<double>.Build.Dense(Parameters) + alpha.Solve(beta)).ToArray();
+                double[] incremented = (Vector<double>.Build.Dense(Parameters) + damped.Solve(beta)).ToArray();
                 double incrementedChi2 = CalculateChi2(incremented);
                 double previousChi2 = Chi2;
                 if (incrementedChi2 < Chi2)
                 {
-                    Array.Copy(incremented, Parameters, m);
+                    Array.Copy(incremented, Parameters, Parameters.Length);
                     Chi2 = incrementedChi2;
                     lambda /= 10;
+                    (alpha, beta) = CalculateAlphaAndBeta();
                 }
                 else
                 {
@@ -67,6 +51,30 @@ namespace Net.Sellato.LMA
                     break;
                 }
             }
+        }
+
+        private (Matrix<double> Alpha, Vector<double> Beta) CalculateAlphaAndBeta()
+        {
+            int m = Parameters.Length;
+            var alpha = Matrix<double>.Build.Dense(m, m);
+            var beta = Vector<double>.Build.Dense(m);
+            var partials = new double[m];
+            for (int i = 0; i < dataPoints[0].Length; i++)
+            {
+                double x = dataPoints[0][i];
+                double residual = dataPoints[1][i] - function.GetY(x, Parameters);
+                for (int k = 0; k < m; k++)
+                {
+                    partials[k] = function.GetPartialDerivative(x, Parameters, k);
+                    beta[k] += residual * partials[k];
+                    for (int l = 0; l <= k; l++)
+                    {
+                        alpha[k, l] += partials[k] * partials[l];
+                        alpha[l, k] = alpha[k, l];
+                    }
+                }
+            }
+            return (alpha, beta);
         }
 
         private double CalculateChi2(double[] a)
