@@ -30,6 +30,7 @@ namespace Net.Sellato.LMA.Tests
         {
             AssertFitRecovers(new SixParamInvLogistic(), new[] { 1, 0.5, 0, 4, -1, 2 },
                 new[] { 0.7, 0.35, -0.2, 2.8, -1.2, 1.4 }, new[] { 0.05, 0.1, 0.2, 0.4, 0.6, 0.8, 1, 1.5, 2, 3, 4, 6 });
+            Assert.Equal(4 / 9.0, new SixParamInvLogistic().GetY(2, new[] { 0, 0.5, 0, 4, -1, 2 }), 12);
         }
 
         [Fact]
@@ -37,6 +38,7 @@ namespace Net.Sellato.LMA.Tests
         {
             AssertFitRecovers(new SixPLIQuadratic(), new[] { 2, 1.5, 0, 0.5, 0.1, 3 },
                 new[] { 1, 1, -0.5, 0, 0, 1 }, new[] { 0.1, 0.2, 0.5, 1, 1.5, 2, 3, 4, 6, 8 });
+            Assert.Equal(3 + 0.4 + 1, new SixPLIQuadratic().GetY(2, new[] { 0, 1.5, 0, 0.5, 0.1, 3 }), 12);
         }
 
         [Fact]

@@ -52,7 +52,7 @@ namespace Net.Sellato.LMA.Tests
             }
             if (a[0] == 0)
             {
-                return a[4];
+                return a[3] * Math.Pow((1.0 / (x - a[4])), a[5]);
             }
 
             double term1 = a[0] * Math.Pow((1.0 / (x - a[2])), a[1]);
@@ -109,7 +109,7 @@ namespace Net.Sellato.LMA.Tests
             }
             if (a[0] == 0)
             {
-                return a[4];
+                return a[5] + a[4] * x * x + a[3] * x;
             }
 
             double d = a[5] + a[4] * x * x + a[3] * x + a[0] * Math.Pow((1.0 / (x - a[2])), a[1]);
