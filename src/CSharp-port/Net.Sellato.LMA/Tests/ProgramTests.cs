@@ -112,8 +112,7 @@ namespace Net.Sellato.LMA.Tests
                 return a[5] + a[4] * x * x + a[3] * x;
             }
 
-            double d = a[5] + a[4] * x * x + a[3] * x + a[0] * Math.Pow((1.0 / (x - a[2])), a[1]);
-            return d;
+            return a[5] + a[4] * x * x + a[3] * x + a[0] * Math.Pow((1.0 / (x - a[2])), a[1]);
         }
 
         public override double GetPartialDerivative(double x, double[] a, int parameterIndex)
@@ -166,8 +165,7 @@ namespace Net.Sellato.LMA.Tests
             {
                 return MAXRu;
             }
-            double d = MAXRu * (1 - 1 / (Math.Pow((1 + x/a[0]), a[1])));
-            return d;
+            return MAXRu * (1 - 1 / (Math.Pow((1 + x/a[0]), a[1])));
         }
 
         public override double GetPartialDerivative(double x, double[] a, int parameterIndex)
